@@ -48,6 +48,7 @@ public class IAPManager : IStoreListener
     {
         // Complete tells Unity Purchasing the transaction is finished, so it is not delivered
         // again.
+        DataPersistence.saveAdsRemoved();
         return PurchaseProcessingResult.Complete;
     }
 

@@ -57,6 +57,8 @@ public class InitTileMap
         placeStageTiles(tiles);
         // stage wall
         placeStageWallTiles(tiles);
+        // over tiles
+        placeOverTiles();
 
         // apply wall color
         if (currentLevel.style == 3)

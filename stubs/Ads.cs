@@ -1,0 +1,128 @@
+// Stand-in for the mobile ads plug-in: banners, interstitials and the rewarded video. A load raises
+// the loaded event; showing an interstitial raises closed; showing a rewarded video raises rewarded,
+// then closed. What a player would see goes to the log. Only a test sets the switch that makes loads fail.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GoogleMobileAds.Common
+{
+    public static class AdTestSwitch
+    {
+        /// <summary>Set by tests only: every load then fails.</summary>
+        public static bool failLoads;
+    }
+}
+
+namespace GoogleMobileAds.Api
+{
+    using GoogleMobileAds.Common;
+
+    public class AdRequest
+    {
+        public readonly List<string> testDevices = new List<string>();
+
+        public class Builder
+        {
+            readonly AdRequest request = new AdRequest();
+
+            public Builder AddTestDevice(string deviceId)
+            {
+                request.testDevices.Add(deviceId);
+                return this;
+            }
+
+            public AdRequest Build() => request;
+        }
+    }
+
+    public class AdSize
+    {
+        public static readonly AdSize SmartBanner = new AdSize();
+    }
+
+    public enum AdPosition { Top, Bottom }
+
+    public class AdFailedToLoadEventArgs : EventArgs
+    {
+        public string Message;
+    }
+
+    public class BannerView
+    {
+        readonly string adUnitId;
+        bool shown;
+
+        public BannerView(string adUnitId, AdSize adSize, AdPosition position) { this.adUnitId = adUnitId; }
+
+        /// <summary>A banner shows as soon as it has loaded.</summary>
+        public void LoadAd(AdRequest request)
+        {
+            if (!AdTestSwitch.failLoads) Show();
+        }
+
+        public void Show()
+        {
+            if (!shown) HostLog.Write("banner ad shown (" + adUnitId + ")");
+            shown = true;
+        }
+
+        public void Hide()
+        {
+            if (shown) HostLog.Write("banner ad hidden");
+            shown = false;
+        }
+
+        public void Destroy() => Hide();
+    }
+
+    public class InterstitialAd
+    {
+        readonly string adUnitId;
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+
+        public void LoadAd(AdRequest request)
+        {
+            if (AdTestSwitch.failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            else OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Show()
+        {
+            HostLog.Write("interstitial ad shown (" + adUnitId + ")");
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class Reward : EventArgs
+    {
+        public string Type = "hearts";
+        public double Amount = 5;
+    }
+
+    public class RewardBasedVideoAd
+    {
+        public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+        string adUnitId;
+        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public event EventHandler<Reward> OnAdRewarded;
+        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+
+        public void LoadAd(AdRequest request, string adUnitId)
+        {
+            this.adUnitId = adUnitId;
+            if (AdTestSwitch.failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            else OnAdLoaded?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Show()
+        {
+            HostLog.Write("rewarded video shown (" + adUnitId + ")");
+            OnAdRewarded?.Invoke(this, new Reward());
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}
