@@ -51,20 +51,17 @@ namespace GoogleMobileAds.Api
     public class BannerView
     {
         readonly string adUnitId;
-        bool shown;
+        bool loaded, shown;
 
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { this.adUnitId = adUnitId; }
 
-        /// <summary>A banner shows as soon as it has loaded.</summary>
-        public void LoadAd(AdRequest request)
-        {
-            if (!AdTestSwitch.failLoads) Show();
-        }
+        public void LoadAd(AdRequest request) => loaded = !AdTestSwitch.failLoads;
 
+        /// <summary>A banner that has loaded is seen until it is hidden.</summary>
         public void Show()
         {
-            if (!shown) HostLog.Write("banner ad shown (" + adUnitId + ")");
-            shown = true;
+            if (loaded && !shown) HostLog.Write("banner ad shown (" + adUnitId + ")");
+            shown = loaded;
         }
 
         public void Hide()

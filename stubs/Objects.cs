@@ -37,6 +37,10 @@ namespace UnityEngine
             if (!(obj is null)) Engine.destroyQueue.Add(obj);
         }
 
+        /// <summary>The active scene objects' components of this type.</summary>
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            Engine.objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
+
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? ((Component)target).gameObject;

@@ -124,6 +124,9 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
+
+        /// <summary>The objects without a parent, in the order they were made; kept ones too.</summary>
+        public GameObject[] GetRootGameObjects() => Engine.objects.Where(g => !g.destroyed && g.transform.parent is null).ToArray();
     }
 
     public static class SceneManager
