@@ -37,7 +37,7 @@ public class Host
         {
             case "click" when words.Length >= 2:
                 var button = FindButton(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
-                if (button == null) return "no active button " + string.Join(" ", words.Skip(1));
+                if (button == null) return "no active button " + string.Join(" ", words.Skip(1)) + "\n";
                 button.Press();
                 break;
             case "swipe" when words.Length == 2 && Directions.ContainsKey(words[1]):
