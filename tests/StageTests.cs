@@ -75,6 +75,17 @@ public class StageTests
     }
 
     [Fact]
+    public void InRgbModeEachKickTurnsTheColourAndABlockOnTheEdgeStaysFixed()
+    {
+        var session = new Session();
+        session.Open("ADROS", 1);
+        Assert.Contains(" 2  Bb .  .  P", session.Kick(Session.Current(1), 0));
+        Assert.Equal("block-glow-blue", GameObject.FindGameObjectsWithTag("Block")[0].GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Contains("Kicks: 1", session.Do("tap 1 2", "swipe left"));
+        Assert.Contains(" 2  Bb P", session.screen);
+    }
+
+    [Fact]
     public void ABlockKickedIntoAHoleFallsAndLeavesTheBoard()
     {
         var session = new Session();
