@@ -2,7 +2,6 @@
 // the loaded event; showing an interstitial raises closed; showing a rewarded video raises rewarded,
 // then closed. What a player would see goes to the log. Only a test sets the switch that makes loads fail.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Common
@@ -20,19 +19,10 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        public readonly List<string> testDevices = new List<string>();
-
         public class Builder
         {
-            readonly AdRequest request = new AdRequest();
-
-            public Builder AddTestDevice(string deviceId)
-            {
-                request.testDevices.Add(deviceId);
-                return this;
-            }
-
-            public AdRequest Build() => request;
+            public Builder AddTestDevice(string deviceId) => this;
+            public AdRequest Build() => new AdRequest();
         }
     }
 
@@ -94,11 +84,7 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class Reward : EventArgs
-    {
-        public string Type = "hearts";
-        public double Amount = 5;
-    }
+    public class Reward : EventArgs { }
 
     public class RewardBasedVideoAd
     {

@@ -101,7 +101,7 @@ namespace UnityEngine
             time += FrameTime;
             foreach (var mb in Behaviours().Where(b => !b.started && b.enabled))
             {
-                if (mb.started || mb.destroyed) continue;
+                if (mb.destroyed) continue;
                 mb.started = true;
                 if (Send(mb, "Start") is IEnumerator routine) StartRoutine(mb, routine);
             }

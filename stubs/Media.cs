@@ -92,7 +92,6 @@ namespace UnityEngine
 
         public void AddClip(AnimationClip clip) => clips[clip.name] = clip;
         public bool isPlaying => playing != null;
-        public string playingClip => playing?.name;
 
         internal bool Begin(string name)
         {

@@ -162,7 +162,6 @@ namespace UnityEngine
             invokes.Add(new Engine.Invocation(methodName, Engine.time + time, repeatRate));
 
         public void CancelInvoke(string methodName) => invokes.RemoveAll(i => i.method == methodName);
-        public void CancelInvoke() => invokes.Clear();
         public bool IsInvoking(string methodName) => invokes.Any(i => i.method == methodName);
     }
 
@@ -170,7 +169,6 @@ namespace UnityEngine
     {
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
-        public Quaternion rotation = Quaternion.identity;
 
         public Transform parent { get; private set; }
         public Transform root => parent is null ? this : parent.root;

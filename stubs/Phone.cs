@@ -52,7 +52,6 @@ namespace UnityEngine
             {
                 case "com.unity3d.player.UnityPlayer.currentActivity": return (T)(object)new AndroidJavaObject("android.app.Activity");
                 case "android.widget.Toast.LENGTH_SHORT": return (T)(object)0;
-                case "android.widget.Toast.LENGTH_LONG": return (T)(object)1;
             }
             throw new AndroidJavaException(className + "." + fieldName);
         }

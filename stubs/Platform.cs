@@ -42,7 +42,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.FrameTime;
-        public static float time => Engine.time;
     }
 
     public static class Application
@@ -59,7 +58,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { }
-        public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 
     /// <summary>Values kept in a file: PLAYERPREFS_FILE, else playerprefs.txt beside the program.</summary>
