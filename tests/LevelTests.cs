@@ -13,7 +13,7 @@ public class LevelTests
         foreach (var abyss in new[] { "TRUDY", "MIEP", "ADROS" })
         {
             session.Do("click " + abyss, "click LevelSelectButton 01", "click ControlsPanel");
-            for (int number = 1; number <= 4; number++)
+            for (int number = 1; number <= 5; number++)
             {
                 Assert.Contains("TextDepth: " + abyss + " - depth " + number, session.screen);
                 var level = Session.Current(number);
@@ -24,7 +24,7 @@ public class LevelTests
                 session.Do("click NextButton", "wait 2");
             }
             Assert.Contains("AbyssCompletion: 100% complete", session.screen);
-            Assert.Contains("StarNumber: 12/12", session.screen);
+            Assert.Contains("StarNumber: 15/15", session.screen);
             session.Do("click ButtonBack");
         }
     }

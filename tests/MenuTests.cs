@@ -70,7 +70,7 @@ public class MenuTests
         DataPersistence.saveLevelPoints("MIEP", 1, 980);
         DataPersistence.saveLevelPoints("MIEP", 2, 880);
         var screen = session.Do("click StartGameButton", "click OKButton", "click MIEP");
-        Assert.Contains("AbyssName: Abyss MIEP\nAbyssCompletion: 50% complete\nStarNumber: 4/12", screen);
+        Assert.Contains("AbyssName: Abyss MIEP\nAbyssCompletion: 40% complete\nAbyssLine: #8FC79A\nStarNumber: 4/15", screen);
         Assert.Contains("LevelItem(Clone): #8FC79A\n  [LevelSelectButton: 01] level-stone-1\n    star1: star-full\n    star2: star-full\n    star3: star-full", screen);
         Assert.Contains("[LevelSelectButton: 02] level-stone-2\n    star1: star-full\n    star2: star-empty", screen);
         Assert.Contains("[LevelSelectButton: 03] level-stone-3\n", screen);

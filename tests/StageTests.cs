@@ -133,10 +133,9 @@ public class StageTests
     public void NextAfterAnAbyssLastLevelOpensTheLevelSelection()
     {
         var session = new Session(playGames: true);
-        session.Open("TRUDY", 4);
-        var level = Session.Current(4);
-        session.Kick(level, 0);
-        session.Kick(level, 1);
+        session.Open("TRUDY", 5);
+        var level = Session.Current(5);
+        for (int kick = 0; kick < level.minSolution; kick++) session.Kick(level, kick);
         Assert.Equal(100, Social.achievements[Constants.ACHIEVEMENT_TRUDY]);
         Assert.Contains("== LevelSelection ==", session.Do("wait 2", "click NextButton", "wait 2"));
     }
@@ -178,15 +177,19 @@ public class StageTests
     }
 
     [Fact]
-    public void TipShowsTheInterstitialThenMakesTheStoredKick()
+    public void TipsShowTheInterstitialThenMakeTheStoredKicksUpToAThirdOfThem()
     {
         var session = new Session();
-        DataPersistence.saveLastPlayed("TRUDY", 4);
-        session.Open("TRUDY", 4);
+        DataPersistence.saveLastPlayed("TRUDY", 5);
+        session.Open("TRUDY", 5);
         var screen = session.Do("click TipButton");
         Assert.Contains("interstitial ad shown", screen);
-        Assert.Contains(" 2  .  B1 .  .  .  .  S\n 3  .  .  .  .  O", screen);
-        Assert.Contains("Kicks: 1\nTextMove: Moves: 100", screen);
+        Assert.Contains(" 2  P  .  .  .  .  B  W", screen);
+        Assert.Contains("Kicks: 1\nTextMove: Moves: 40", screen);
+        Assert.Contains("[TipButton: Tip]", screen);
+        screen = session.Do("click TipButton");
+        Assert.Contains(" 4  .  .  .  .  .  B  .", screen);
+        Assert.Contains("Kicks: 2", screen);
         Assert.DoesNotContain("TipButton", screen);
     }
 
