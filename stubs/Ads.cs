@@ -31,12 +31,9 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize SmartBanner = new AdSize();
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message;
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
     public class BannerView
     {
@@ -73,7 +70,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            if (AdTestSwitch.failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            if (AdTestSwitch.failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
             else OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
@@ -97,7 +94,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             this.adUnitId = adUnitId;
-            if (AdTestSwitch.failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            if (AdTestSwitch.failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
             else OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 

@@ -1,5 +1,5 @@
-// Stand-in for Unity's value types: vectors, quaternions (angles kept as Euler), matrices (kept as
-// their parts), Mathf, Random, Color with ColorUtility, and LayerMask.
+// Stand-in for Unity's value types: vectors, quaternions and matrices (the board never turns or
+// scales, so they keep no values), Mathf, Random, Color with ColorUtility, and LayerMask.
 using System;
 using System.Globalization;
 
@@ -10,7 +10,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 one => new Vector2(1, 1);
-        public float sqrMagnitude => x * x + y * y;
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -53,23 +52,19 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public Vector3 eulerAngles;
         public static Quaternion identity => new Quaternion();
-        public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
+        public static Quaternion Euler(float x, float y, float z) => new Quaternion();
     }
 
     public struct Matrix4x4
     {
-        public Vector3 translation, scale;
-        public Quaternion rotation;
-        public static Matrix4x4 identity => TRS(Vector3.zero, Quaternion.identity, Vector3.one);
-        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4 { translation = pos, rotation = q, scale = s };
+        public static Matrix4x4 identity => new Matrix4x4();
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) => new Matrix4x4();
     }
 
     public static class Mathf
     {
         public static int Max(int a, int b) => Math.Max(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
         public static float Abs(float f) => Math.Abs(f);
         /// <summary>Halves go to the even number, as in Unity.</summary>
         public static int RoundToInt(float f) => (int)Math.Round(f);

@@ -46,9 +46,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public static class Screen
@@ -91,7 +90,6 @@ namespace UnityEngine
         float elapsed;
 
         public void AddClip(AnimationClip clip) => clips[clip.name] = clip;
-        public bool isPlaying => playing != null;
 
         internal bool Begin(string name)
         {
@@ -139,7 +137,6 @@ namespace UnityEngine
         /// <summary>The clip a trigger or a true bool starts, and the clip that plays on enable.</summary>
         public readonly Dictionary<string, string> parameters = new Dictionary<string, string>();
         public string defaultClip;
-        public Dictionary<string, float> floats;
 
         public void Play(string stateName) => Begin(stateName);
 
@@ -153,7 +150,7 @@ namespace UnityEngine
             if (value) SetTrigger(name);
         }
 
-        public void SetFloat(string name, float value) => (floats ??= new Dictionary<string, float>())[name] = value;
+        public void SetFloat(string name, float value) { }
 
         internal override void OnEngineEnable()
         {

@@ -115,7 +115,6 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
@@ -172,7 +171,6 @@ namespace UnityEngine
 
         public Transform parent { get; private set; }
         public Transform root => parent is null ? this : parent.root;
-        public int childCount => children.Count;
 
         public Vector3 position
         {

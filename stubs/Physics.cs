@@ -8,10 +8,9 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         public Vector2 size = Vector2.one;
 
-        internal Vector2 center => (Vector2)transform.position + offset;
+        internal Vector2 center => transform.position;
 
         internal bool Overlaps(Collider2D other) =>
             Math.Abs(center.x - other.center.x) < (size.x + other.size.x) / 2 &&

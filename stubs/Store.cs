@@ -8,7 +8,7 @@ using System.Linq;
 namespace UnityEngine.Purchasing
 {
     public enum ProductType { Consumable }
-    public enum InitializationFailureReason { PurchasingUnavailable }
+    public enum InitializationFailureReason { }
     public enum PurchaseProcessingResult { Complete }
     public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
@@ -40,21 +40,16 @@ namespace UnityEngine.Purchasing
 
     public class IDs : IEnumerable
     {
-        readonly Dictionary<string, string> ids = new Dictionary<string, string>();
-        public void Add(string id, string store) => ids[store] = id;
-        public IEnumerator GetEnumerator() => ids.GetEnumerator();
+        public void Add(string id, string store) { }
+        public IEnumerator GetEnumerator() { yield break; }
     }
 
     public class Product
     {
         public string id { get; internal set; }
-        public ProductType type { get; internal set; }
     }
 
-    public class PurchaseEventArgs
-    {
-        public Product purchasedProduct { get; internal set; }
-    }
+    public class PurchaseEventArgs { }
 
     public class ConfigurationBuilder
     {
@@ -64,7 +59,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            products.Add(new Product { id = id, type = type });
+            products.Add(new Product { id = id });
             return this;
         }
     }
@@ -102,7 +97,7 @@ namespace UnityEngine.Purchasing
                 else
                 {
                     HostLog.Write("store: purchase of " + productId + " paid");
-                    listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
+                    listener.ProcessPurchase(new PurchaseEventArgs());
                 }
             }
         }
