@@ -51,11 +51,33 @@ public class GooglePlayServicesManager
 
     private static string abyssAchievement(string abyss)
     {
-        return abyss == "TRUDY" ? Constants.ACHIEVEMENT_TRUDY : abyss == "MIEP" ? Constants.ACHIEVEMENT_MIEP : Constants.ACHIEVEMENT_ADROS;
+        if (abyss == "TRUDY")
+        {
+            return Constants.ACHIEVEMENT_TRUDY;
+        }
+        else if (abyss == "MIEP")
+        {
+            return Constants.ACHIEVEMENT_MIEP;
+        }
+        else
+        {
+            return Constants.ACHIEVEMENT_ADROS;
+        }
     }
 
     private static string abyssLeaderboard(string abyss)
     {
-        return abyss == "TRUDY" ? Constants.LEADERBOARD_TRUDY : abyss == "MIEP" ? Constants.LEADERBOARD_MIEP : Constants.LEADERBOARD_ADROS;
+        if (abyss == "TRUDY")
+        {
+            return Constants.LEADERBOARD_TRUDY;
+        }
+        else if (abyss == "MIEP")
+        {
+            return Constants.LEADERBOARD_MIEP;
+        }
+        else
+        {
+            return Constants.LEADERBOARD_ADROS;
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -16,9 +15,16 @@ public class LevelLoader
 
     public LevelLoader()
     {
-        string[] lines = Resources.Load<TextAsset>("levels").text.Split('\n')
-            .Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToArray();
-        for (int i = 0; i < lines.Length; i++)
+        List<string> lines = new List<string>();
+        foreach (string line in Resources.Load<TextAsset>("levels").text.Split('\n'))
+        {
+            string trimmed = line.Trim();
+            if (trimmed.Length > 0 && !trimmed.StartsWith("#"))
+            {
+                lines.Add(trimmed);
+            }
+        }
+        for (int i = 0; i < lines.Count; i++)
         {
             if (lines[i].StartsWith("abyss "))
             {
@@ -30,9 +36,12 @@ public class LevelLoader
             else if (lines[i].StartsWith("level "))
             {
                 int end = i + 1;
-                while (!lines[end].StartsWith("kicks")) end++;
+                while (!lines[end].StartsWith("kicks"))
+                {
+                    end++;
+                }
                 string abyss = abysses[abysses.Count - 1];
-                Level level = new Level(lines[i], lines.Skip(i + 1).Take(end - i - 1).ToArray(), lines[end]);
+                Level level = new Level(lines[i], lines.GetRange(i + 1, end - i - 1).ToArray(), lines[end]);
                 level.number = abyssLevels[abyss].Count + 1;
                 level.savedScore = DataPersistence.getLevelPoints(abyss, level.number);
                 abyssLevels[abyss].Add(level);
