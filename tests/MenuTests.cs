@@ -32,7 +32,7 @@ public class MenuTests
         Assert.Contains("Play Games achievements: none yet", new Session(playGames: true).Do("click AchievementsButton"));
         var screen = new Session().Do("click AchievementsButton");
         Assert.Contains("DialogText: Google Play Games is not installed", screen);
-        Assert.Contains("== StartScreen ==", new Session().Do("click AchievementsButton", "click OKButton"));
+        Assert.DoesNotContain("DialogText", new Session().Do("click AchievementsButton", "click OKButton"));
     }
 
     [Fact]

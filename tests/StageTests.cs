@@ -210,6 +210,7 @@ public class StageTests
     [Fact]
     public void StarsFollowTheStoredSolutionsScore()
     {
+        new Session();
         var level = new LevelLoader().getLevel(0);
         Assert.Equal(0, level.getStars());
         foreach (var (score, stars) in new[] { (1, 1), (924, 1), (925, 2), (974, 2), (975, 3), (1000, 3) })
