@@ -1,5 +1,6 @@
 // Stand-in for Unity's Social API as Play Games answers it: sign-in succeeds; achievement progress
-// and the best score of each leaderboard are kept, and the achievements screen shows them in the log.
+// and the best score of each leaderboard are kept; an achievement reaching 100 % pops up, and the
+// achievements screen shows them, in the log.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +23,9 @@ namespace UnityEngine
 
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            achievements[achievementID] = Math.Max(progress, achievements.TryGetValue(achievementID, out var p) ? p : 0);
+            var before = achievements.TryGetValue(achievementID, out var p) ? p : 0;
+            achievements[achievementID] = Math.Max(progress, before);
+            if (before < 100 && progress >= 100) HostLog.Write("Play Games: achievement unlocked " + achievementID);
             callback?.Invoke(true);
         }
 

@@ -99,17 +99,18 @@ public class StageTests
     public void EndOfLevelSavesProgressShowsStarsAndPostsToPlayGames()
     {
         var session = new Session(playGames: true);
+        for (int number = 2; number <= 4; number++) DataPersistence.saveLevelPoints("TRUDY", number, 1000);
         session.Open("TRUDY", 1);
         DataPersistence.saveMaxLevel("TRUDY", 1);
-        session.Kick(Session.Current(1), 0);
+        Assert.Contains("Play Games: achievement unlocked achievement_12_stars", session.Kick(Session.Current(1), 0));
         var screen = session.Do("wait 2");
         Assert.Contains("EndScore: 975 pts", screen);
         Assert.Contains("star3: star-full", screen);
         Assert.Equal(2, DataPersistence.getMaxLevel("TRUDY"));
         Assert.Equal(975, DataPersistence.getLevelPoints("TRUDY", 1));
-        Assert.Equal(3, Social.scores[Constants.LEADERBOARD_TRUDY]);
-        Assert.Equal(3, Social.scores[Constants.LEADERBOARD_ALL_STARS]);
-        Assert.Equal(25, Social.achievements[Constants.ACHIEVEMENT_STARS_12]);
+        Assert.Equal(12, Social.scores[Constants.LEADERBOARD_TRUDY]);
+        Assert.Equal(12, Social.scores[Constants.LEADERBOARD_ALL_STARS]);
+        Assert.Equal(33, Social.achievements[Constants.ACHIEVEMENT_STARS_36], 0);
         Assert.Contains("TextDepth: TRUDY - depth 1\nTextKick: Kicks: 0", session.Do("click RestartButton", "wait 1"));
         Assert.Equal(5, DataPersistence.getHeartNumber());
     }
