@@ -51,33 +51,27 @@ public class GooglePlayServicesManager
 
     private static string abyssAchievement(string abyss)
     {
-        if (abyss == "TRUDY")
-        {
-            return Constants.ACHIEVEMENT_TRUDY;
-        }
-        else if (abyss == "MIEP")
-        {
-            return Constants.ACHIEVEMENT_MIEP;
-        }
-        else
-        {
-            return Constants.ACHIEVEMENT_ADROS;
-        }
+        return forAbyss(abyss, Constants.ACHIEVEMENT_TRUDY, Constants.ACHIEVEMENT_MIEP, Constants.ACHIEVEMENT_ADROS);
     }
 
     private static string abyssLeaderboard(string abyss)
     {
+        return forAbyss(abyss, Constants.LEADERBOARD_TRUDY, Constants.LEADERBOARD_MIEP, Constants.LEADERBOARD_ADROS);
+    }
+
+    private static string forAbyss(string abyss, string trudy, string miep, string adros)
+    {
         if (abyss == "TRUDY")
         {
-            return Constants.LEADERBOARD_TRUDY;
+            return trudy;
         }
         else if (abyss == "MIEP")
         {
-            return Constants.LEADERBOARD_MIEP;
+            return miep;
         }
         else
         {
-            return Constants.LEADERBOARD_ADROS;
+            return adros;
         }
     }
 }
