@@ -123,6 +123,12 @@ public class NoHeartsDialogScript : MonoBehaviour {
     }
 
     private void yesAction(){
+	    // Without ads no video is loaded; the hearts refill at once, as a tip runs at once.
+	    if (!DataPersistence.showAds()){
+		    adWactched = true;
+		    HandleRewardBasedVideoClosed(this, System.EventArgs.Empty);
+		    return;
+	    }
 	    // Show video
         loadingObject.SetActive(true);
         loadingObject.transform.Find("LoadingText").GetComponent<Text>().text = I18n.Fields[Constants.ad_loading];

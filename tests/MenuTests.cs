@@ -143,6 +143,11 @@ public class MenuTests
         session.Do("click ControlsPanel", "click PauseMenuButton", "click PauseMenuPanel/QuitButton");
         Assert.Equal(5, DataPersistence.getHeartNumber());
         Assert.DoesNotContain("banner ad", session.screen);
+        DataPersistence.saveHeartNumber(0);
+        var screen = session.Do("click LevelSelectButton 01", "click ButtonYes");
+        Assert.Contains("Heart1: heart-full", screen);
+        Assert.DoesNotContain("rewarded video", screen);
+        Assert.DoesNotContain("DialogText", screen);
     }
 
     [Fact]
