@@ -223,7 +223,12 @@ public class BoardManager : MonoBehaviour
 	{
         Application.targetFrameRate = Constants.FPS_IDLE;
 		setLanguage();
-		// The banner state is reset so this scene creates its own banner on the first request.
+		// The previous scene's banner is destroyed and the state reset, so this scene creates its
+		// own banner on the first request.
+		if (bannerWasCreated)
+		{
+			bannerView.Destroy();
+		}
 		bannerWasCreated = false;
 		isTipReward = false;
 		bannerView = null;
@@ -994,7 +999,7 @@ public class BoardManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Leaving the stage destroys the banner; restart only hides it.
+	/// Leaving the stage destroys the banner; restart hides it until the next set-up destroys it.
 	/// </summary>
 	private void proceedReturnToMenu(){
 		if (bannerView != null)
