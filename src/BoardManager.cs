@@ -553,7 +553,7 @@ public class BoardManager : MonoBehaviour
 
 	public bool checkBlockIsCloseToOuterWall(Block b){
 		Vector2 pos = UnityConverter.fromWorldToMatrix(b.transform.position.x, b.transform.position.y);
-		return pos.x == 0 || pos.y == 0 || pos.x == tiles.GetLength(0) -1 || pos.x == tiles.GetLength(1) -1;
+		return pos.x == 0 || pos.y == 0 || pos.y == tiles.GetLength(0) -1 || pos.x == tiles.GetLength(1) -1;
 	}
 
 	/// <summary>
@@ -565,7 +565,7 @@ public class BoardManager : MonoBehaviour
 		if (pos.y == 0 && (b.counter%3 == Constants.RED)){
 			return true;
 		}
-		if (pos.x == tiles.GetLength(0) -1 && (b.counter%3 == Constants.GREEN)){
+		if (pos.x == tiles.GetLength(1) -1 && (b.counter%3 == Constants.GREEN)){
 			return true;
 		}
 		if (pos.x == 0 && (b.counter%3 == Constants.BLUE)){
@@ -708,7 +708,7 @@ public class BoardManager : MonoBehaviour
 				}
 				continue;
 			}
-			if (pos.x == tiles.GetLength(0)-1){//GREEN
+			if (pos.x == tiles.GetLength(1)-1){//GREEN
 				if (b.counter%3 == Constants.GREEN){
 					checkColors[1] = 1;
 				}

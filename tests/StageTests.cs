@@ -83,6 +83,9 @@ public class StageTests
         Assert.Equal("block-glow-blue", GameObject.FindGameObjectsWithTag("Block")[0].GetComponent<SpriteRenderer>().sprite.name);
         Assert.Contains("Kicks: 1", session.Do("tap 1 2", "swipe left"));
         Assert.Contains(" 2  Bb P", session.screen);
+        Assert.Contains(" 6  .  .  .  Bg .", session.Do("tap 3 4", "swipe down"));
+        Assert.Contains(" 6  .  .  .  Bg P", session.Do("tap 4 6", "swipe left"));
+        Assert.Contains("Kicks: 2", session.screen);
     }
 
     [Fact]
