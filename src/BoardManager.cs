@@ -132,7 +132,7 @@ public class BoardManager : MonoBehaviour
     /// pauseProcess stays true from the toggle until an animation-end callback clears it, so
     /// repeated presses cannot restart the slide animation midway.
     /// </summary>
-    void FixedUpdate(){
+    void Update(){
         if (Input.GetKeyDown("escape") && !pauseProcess && !GameManager.instance.doingSetup) {
 			togglePauseMenu();
 		}

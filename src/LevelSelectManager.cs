@@ -94,7 +94,7 @@ public class LevelSelectManager : MonoBehaviour
         loadLevels();
     }
 
-    void FixedUpdate() {
+    void Update() {
         if (Input.GetKeyDown("escape")){
             GameManager.instance.openAbyssSelection();
         }

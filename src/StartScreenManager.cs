@@ -162,7 +162,7 @@ public class StartScreenManager : MonoBehaviour
 
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
         // On Android the back button is reported as escape.
         if (Input.GetKeyDown("escape"))
