@@ -229,7 +229,7 @@ public static class Scenes
 
     static void BuildPrefabs()
     {
-        var sprites = ResourceLoader.loadSprites1();
+        var sprites = ResourceLoader.loadAbyssSprites();
         var uiSprites = ResourceLoader.loadStageUISprites();
         GameObject Piece(string name, string tag, int layer, Sprite sprite)
         {

@@ -23,12 +23,12 @@ public class Block : MovingObject
     public void setBlockSprite(int state)
     {
         int index = counter == NO_COUNTER ? PLAIN_SPRITES + state : COUNTER_SPRITES + state * 6 + Math.Min(counter, 5);
-        GetComponent<SpriteRenderer>().sprite = ResourceLoader.loadSprites1()[index];
+        GetComponent<SpriteRenderer>().sprite = ResourceLoader.loadAbyssSprites()[index];
     }
 
     public void setBlockSpriteRGB(int state)
     {
-        GetComponent<SpriteRenderer>().sprite = ResourceLoader.loadSprites1()[RGB_SPRITES + state * 3 + counter % 3];
+        GetComponent<SpriteRenderer>().sprite = ResourceLoader.loadAbyssSprites()[RGB_SPRITES + state * 3 + counter % 3];
     }
 
     protected override void OnCantMove<T>(T component)

@@ -150,7 +150,7 @@ public class BoardManager : MonoBehaviour
 
         if (sprites == null)
         {
-            sprites = ResourceLoader.loadSprites1();
+            sprites = ResourceLoader.loadAbyssSprites();
         }
 
 		for (int i = 1; i < tiles.GetLength(1) - 1; i++)

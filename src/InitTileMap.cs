@@ -39,7 +39,7 @@ public class InitTileMap
     public void initStageTiles(int iSize, int jSize, Tilemap tilemap1, Tilemap tilemap2, Tilemap tilemap3, Tilemap tilemap4, Level level, GameObject wall1, GameObject wall2, GameObject wall3)
     {
         // load the sprites
-        sprites = ResourceLoader.loadSprites1();
+        sprites = ResourceLoader.loadAbyssSprites();
 
         // store the tilemap refs
         this.tilemap1 = tilemap1;

@@ -9,7 +9,7 @@ public class ResourceLoader
     /// <summary>
     /// Carrega os sprites do mapa
     /// </summary>
-    public static Sprite[] loadSprites1()
+    public static Sprite[] loadAbyssSprites()
     {
         return Resources.LoadAll<Sprite>("Sprites/stone-edge-abyss-sprites");
     }
