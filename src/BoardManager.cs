@@ -37,7 +37,7 @@ public class BoardManager : MonoBehaviour
 	int[,] tiles;
 	Sprite[] sprites;
 	Sprite[] gameUISprites;
-	Sprite[] gameUISprites2;
+	Sprite[] stonoPuzzleUISprites;
 	AudioSource[] audioSources;
 	Animation pauseAnimator;
 	int tipMove;
@@ -1026,9 +1026,9 @@ public class BoardManager : MonoBehaviour
 
 	private void setButtonSprite(Image button, bool option){
 		if (option){
-			button.sprite = gameUISprites2[11];
+			button.sprite = stonoPuzzleUISprites[11];
 		}else{
-			button.sprite = gameUISprites2[12];
+			button.sprite = stonoPuzzleUISprites[12];
 		}
 	}
 
@@ -1174,9 +1174,9 @@ public class BoardManager : MonoBehaviour
         {
             gameUISprites = ResourceLoader.loadStageUISprites();
         }
-        if (gameUISprites2 == null)
+        if (stonoPuzzleUISprites == null)
         {
-            gameUISprites2 = ResourceLoader.loadStonoPuzzleUISprites();
+            stonoPuzzleUISprites = ResourceLoader.loadStonoPuzzleUISprites();
         }
 
         Transform pauseMenu = GameObject.Find("Canvas").transform.Find("PauseMenuPanel");
