@@ -6,17 +6,17 @@ using UnityEngine;
 /// </summary>
 public class ColorCalc
 {
-    private float colorA;
-    private float colorB;
-    private float colorC;
+    private float red;
+    private float green;
+    private float blue;
 
-    private float colorAEnd;
-    private float colorBEnd;
-    private float colorCEnd;
+    private float redEnd;
+    private float greenEnd;
+    private float blueEnd;
 
-    private float colorASum;
-    private float colorBSum;
-    private float colorCSum;
+    private float redSum;
+    private float greenSum;
+    private float blueSum;
 
     public ColorCalc(string hexAbyssStart, string hexAbyssEnd, int colors)
     {
@@ -24,22 +24,22 @@ public class ColorCalc
         Color cAStart;
         ColorUtility.TryParseHtmlString("#" + hexAbyssStart, out cAStart);
 
-        colorA = cAStart.r;
-        colorB = cAStart.g;
-        colorC = cAStart.b;
+        red = cAStart.r;
+        green = cAStart.g;
+        blue = cAStart.b;
 
         Color cAEnd;
         ColorUtility.TryParseHtmlString("#" + hexAbyssEnd, out cAEnd);
 
-        colorAEnd = cAEnd.r;
-        colorBEnd = cAEnd.g;
-        colorCEnd = cAEnd.b;
+        redEnd = cAEnd.r;
+        greenEnd = cAEnd.g;
+        blueEnd = cAEnd.b;
 
         // colors must be positive; zero gives infinite or NaN steps under float division. For
         // example, red going from 0 to 1 with colors = 4 steps by 0.25.
-        colorASum = (colorAEnd - colorA) / colors;
-        colorBSum = (colorBEnd - colorB) / colors;
-        colorCSum = (colorCEnd - colorC) / colors;
+        redSum = (redEnd - red) / colors;
+        greenSum = (greenEnd - green) / colors;
+        blueSum = (blueEnd - blue) / colors;
     }
 
     /// <summary>
@@ -48,10 +48,10 @@ public class ColorCalc
     /// </summary>
     public Color getColor()
     {
-        Color color = new Color(colorA, colorB, colorC);
-        colorA += colorASum;
-        colorB += colorBSum;
-        colorC += colorCSum;
+        Color color = new Color(red, green, blue);
+        red += redSum;
+        green += greenSum;
+        blue += blueSum;
 
         return color;
     }
