@@ -48,8 +48,7 @@ public class CameraShake : MonoBehaviour
     {
         Camera cam = this.GetComponent<Camera>();
 
-        float sumH = ScreenUtils.calculateCameraAdjustment();
-        cam.orthographicSize = sumH;
+        cam.orthographicSize = ScreenUtils.calculateCameraAdjustment();
     }
 
     void OnEnable()

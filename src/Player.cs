@@ -61,7 +61,7 @@ public class Player : MovingObject
             // reversed the search order.
             direction = solutionStack.Pop();
 
-            Vector3 end = new Vector3(transform.position.x, transform.position.y, transform.position.z); ;
+            Vector3 end = new Vector3(transform.position.x, transform.position.y, transform.position.z);
             Vector2 sum = UnityConverter.getDirectionSum(direction);
             end += new Vector3(sum.x, sum.y, 0);
 
@@ -93,7 +93,6 @@ public class Player : MovingObject
         if (moveFromTip)
         { // Fez o drag em cima da tip, faz o movimento pra trás e dá o kick
 
-            var oldDirection = direction;
             direction = GameManager.instance.getBoardManager().getTipMoveEndDirection();
 
             animator.SetFloat("direction", direction);
@@ -383,7 +382,6 @@ public class Player : MovingObject
         if (moveFromTip && targetPosition.x == xPlayer && targetPosition.y == yPlayer)
         { // Fez o drag em cima da tip, faz o movimento pra trás e dá o kick
 
-            var oldDirection = direction;
             direction = GameManager.instance.getBoardManager().getTipMoveEndDirection();
 
             animator.SetFloat("direction", direction);
