@@ -115,20 +115,20 @@ public class InitTileMap
      */
     private void placeOverTiles()
     {
-        int[,] ovarTiles = currentLevel.overTileset;
+        int[,] overTileCodes = currentLevel.overTileset;
 
         for (int i = 0; i < iSize; i++)
         {
             for (int j = 0; j < jSize; j++)
             {
                 // A value of -1 marks a cell with no over tile.
-                if (ovarTiles[i, j] != -1)
+                if (overTileCodes[i, j] != -1)
                 {
                     Tile tile = (Tile)ScriptableObject.CreateInstance("Tile");
                     // One code carries both sprite and rotation. Code 6 gives overTiles[1] = 90,
                     // rotated by rotations[2] = 180 degrees.
-                    tile.sprite = sprites[overTiles[ovarTiles[i, j] / 4]];
-                    Quaternion quaternion = Quaternion.Euler(0, 0, rotations[ovarTiles[i, j] % 4]);
+                    tile.sprite = sprites[overTiles[overTileCodes[i, j] / 4]];
+                    Quaternion quaternion = Quaternion.Euler(0, 0, rotations[overTileCodes[i, j] % 4]);
                     tile.transform = Matrix4x4.TRS(Vector3.zero, quaternion, Vector3.one);
                     addTile(j, i, tile, tilemap4);
                 }
